@@ -64,7 +64,7 @@ public static class Scenes
             for (int column = 0; column < 10; column++)
             {
                 char cell = row == 10 ? extraRow[column] : level[9 - row][column];
-                var position = new Vector3(-4.5f + column, -4.5f + row, 0);
+                var position = Program.Cell(row, column);
                 if (cell != 'C')
                 {
                     Block(images, colours.IndexOf(cell), position);
@@ -92,7 +92,7 @@ public static class Scenes
         for (int column = 0; column < 10; column++)
         {
             var floor = new GameObject("Floor");
-            floor.transform.position = new Vector3(-4.5f + column, -5.5f, 0);
+            floor.transform.position = Program.Cell(-1, column);
             floor.AddComponent<BoxCollider2D>();
         }
     }
