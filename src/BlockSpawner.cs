@@ -131,7 +131,7 @@ public class BlockSpawner : MonoBehaviour
             {
                 GameObject[] allExistingSpawnedBlocks = GameObject.FindGameObjectsWithTag("BlueBlock").Concat(GameObject.FindGameObjectsWithTag("GreenBlock")).Concat(GameObject.FindGameObjectsWithTag("PinkBlock")).Concat(GameObject.FindGameObjectsWithTag("PurpleBlock")).Concat(GameObject.FindGameObjectsWithTag("RedBlock")).Concat(GameObject.FindGameObjectsWithTag("YellowBlock")).ToArray();
 
-                bool checker = true;
+                bool checker = allExistingSpawnedBlocks.Length > 0;
 
                 while (checker)
                 {
@@ -142,7 +142,7 @@ public class BlockSpawner : MonoBehaviour
                         if ((allExistingSpawnedBlocks[j].GetComponent<Transform>().transform.position.x == spawnCoordinatesX[column]) && (allExistingSpawnedBlocks[j].GetComponent<Transform>().transform.position.y >= (height - 0.2f) && allExistingSpawnedBlocks[j].GetComponent<Transform>().transform.position.y <= (height + 0.2f)))
                         {
                             height += 1;
-                            j = 0;
+                            j = -1;
                         }
                         else
                         {
@@ -201,7 +201,7 @@ public class BlockSpawner : MonoBehaviour
     /// <summary>
     /// Picks the colour of the block about one unit below (y - 1.35 .. y - 0.75) in this column, so
     /// a single new block continues that colour. Failing that, it uses the topmost block in the
-    /// column.
+    /// column, and in an empty column a random colour.
     /// </summary>
     private int GetColorIndexOfTheBelowBlock(float xCoordinate, float yCoordinate)
     {
@@ -304,7 +304,11 @@ public class BlockSpawner : MonoBehaviour
             } 
         }
 
-        // May return -1 when the column is empty; the caller then uses it as an images index.
+        if (colorIndex == -1)
+        {
+            colorIndex = ChooseRandomColorIndex();
+        }
+
         return colorIndex;
     }
 

@@ -312,6 +312,12 @@ public class GameTests : IDisposable
         var added = Blocks().Except(before).OrderBy(block => block.transform.position.x);
         Assert.Equal(new[] { "PinkBlock", "GreenBlock" }, added.Select(block => block.tag));
         Assert.Equal(new[] { "K3", "G3" }, added.Select(block => block.GetComponent<SpriteRenderer>().sprite.name));
+
+        foreach (var block in Blocks().Where(block => block.transform.position.x == 0.5f))
+            Object.Destroy(block);
+        Program.Step();
+        Script<BlockSpawner>().SpawnBlock(new List<int[]> { new[] { 5, 1 } });
+        Assert.Single(Blocks(), block => block.transform.position.x == 0.5f);
     }
 
     [Fact]
@@ -326,6 +332,12 @@ public class GameTests : IDisposable
         spawner.SpawnBlock(new List<int[]> { new[] { 0, 2 }, new[] { 4, 1 } });
         var added = Blocks().Except(before).Select(block => (block.transform.position.x, block.transform.position.y));
         Assert.Equal(new[] { (-4.5f, 7.5f), (-4.5f, 8.5f), (-0.5f, 5.5f) }, added.OrderBy(position => position));
+
+        foreach (var block in Blocks())
+            Object.Destroy(block);
+        Program.Step();
+        Assert.True(System.Threading.Tasks.Task.Run(() => spawner.SpawnBlock(new List<int[]> { new[] { 0, 2 } })).Wait(5000));
+        Assert.Equal(2, Blocks().Length);
     }
 
     [Fact]
