@@ -185,8 +185,7 @@ public class IconController : MonoBehaviour {
             GameObject[] blockGroup = new GameObject[coordinatesOfAnyAdjacentBlock.Count + 1];
             for (int k = 0; k < sameColoredBlocks.Length; k++) {
                 if (sameColoredBlocks[k].GetComponent<Block>().GetRow() == x && sameColoredBlocks[k].GetComponent<Block>().GetColumn() == y) {
-                    GameObject blockToAdd = sameColoredBlocks[k];
-                    blockGroup[0] = blockToAdd;
+                    blockGroup[0] = sameColoredBlocks[k];
                 }
             }
             int z = 1;
