@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// A grid cell that caches its row and column from its world position once, in Start; later
-/// movement does not update them.
+/// A grid cell that sets its row and column from its world position once, in Start; as blocks
+/// fall, MovementController keeps their rows up to date.
 /// </summary>
 public class Block : MonoBehaviour
 {
